@@ -1,0 +1,11 @@
+namespace NortaRen.Enum
+{
+    /// <summary>
+    /// Tells whether PrinterData holds base64 image data or plain text.
+    /// </summary>
+    public enum CommandTypeEnum
+    {
+        PrintImage,
+        PrintText
+    }
+}

@@ -1,0 +1,13 @@
+using NortaRen.Enum;
+
+namespace NortaRen.Model
+{
+    /// <summary>
+    /// One log entry passed to the SocetLog delegate.
+    /// </summary>
+    public class HttpListenerLogModel
+    {
+        public HttpListenerLogTypeEnum printerLog { get; set; }
+        public string Description { get; set; }
+    }
+}
