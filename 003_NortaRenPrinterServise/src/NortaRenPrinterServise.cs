@@ -26,6 +26,7 @@ namespace NortaRenPrinterServise
     public class Service1 : ServiceBase
     {
         ManagementSocet managementSocet = null;
+        bool stopping = false;
         private System.ComponentModel.IContainer components = null;
         public Service1()
         {
@@ -42,20 +43,22 @@ namespace NortaRenPrinterServise
         protected override void OnStop()
         {
             // Throws if OnStop runs before OnStart has created the listener.
+            stopping = true;
             managementSocet.StopService();
         }
         void SocetLog(HttpListenerLogModel data)
         {
             switch (data.printerLog)
             {
-                case NortaRen.Enum.HttpListenerLogTypeEnum.connected:
+                case NortaRen.Enum.HttpListenerLogTypeEnum.Connected:
                     Log.SaveLog($"Servise Connected : {data.Description}");
                     break;
-                case NortaRen.Enum.HttpListenerLogTypeEnum.disconnect:
+                case NortaRen.Enum.HttpListenerLogTypeEnum.Disconnect:
                     Log.SaveLog($"Servise Disconnect : {data.Description}");
                     // A disconnect reported by the listener ends the whole service rather than
-                    // leaving it running without a connection.
-                    this.Stop();
+                    // leaving it running without a connection; the one that StopService reports
+                    // while the service stops does not stop it again.
+                    if (!stopping) this.Stop();
                     break;
                 case NortaRen.Enum.HttpListenerLogTypeEnum.Log:
                     Log.SaveLog($"Servise : {data.Description}");

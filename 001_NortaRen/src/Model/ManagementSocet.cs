@@ -81,12 +81,12 @@ namespace NortaRen.Model
                         && !IsApprovedOrigin(request.Headers.Get("Origin"), "https://kiosk.shop.example")))
                     {
                         string responseString = "Error 403 Access Denied";
-                        byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
-                        response.OutputStream.Write(buffer, 0, buffer.Length);
-                        response.OutputStream.Close();
                         // Set the status code for the response
                         context.Response.StatusCode = 403;
                         context.Response.StatusDescription = "Error 403 Access Denied";
+                        byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                        response.OutputStream.Write(buffer, 0, buffer.Length);
+                        response.OutputStream.Close();
                         socetLog(new HttpListenerLogModel { Description = "Access Denied ", printerLog = HttpListenerLogTypeEnum.Log });
 
                     }
@@ -104,12 +104,12 @@ namespace NortaRen.Model
                             {
                                 RequestPrinters requestPrinters = new RequestPrinters();
                                 string responseString = JsonConvert.SerializeObject(requestPrinters.GetPrinters());
-                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
-                                response.OutputStream.Write(buffer, 0, buffer.Length);
-                                response.OutputStream.Close();
                                 // Set the status code for the response
                                 context.Response.StatusCode = 200;
                                 context.Response.StatusDescription = "OK";
+                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                                response.OutputStream.Write(buffer, 0, buffer.Length);
+                                response.OutputStream.Close();
                                 socetLog(new HttpListenerLogModel { Description = "Request a printer list and Send printer list ", printerLog = HttpListenerLogTypeEnum.Log });
                             }
 
@@ -132,12 +132,12 @@ namespace NortaRen.Model
                                 RequestPrintDocument requestPrintDocument = new RequestPrintDocument();
                                 var result = requestPrintDocument.RequestPrint(requestModel);
                                 string responseString = JsonConvert.SerializeObject(result);
-                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
-                                response.OutputStream.Write(buffer, 0, buffer.Length);
-                                response.OutputStream.Close();
                                 // Set the status code for the response
                                 context.Response.StatusCode = 200;
                                 context.Response.StatusDescription = "OK";
+                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                                response.OutputStream.Write(buffer, 0, buffer.Length);
+                                response.OutputStream.Close();
                                 socetLog(new HttpListenerLogModel { Description = "Print request And file printing ", printerLog = HttpListenerLogTypeEnum.Log });
                             }
 
@@ -146,12 +146,12 @@ namespace NortaRen.Model
                             else
                             {
                                 string responseString = "Error Request not defined";
-                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
-                                response.OutputStream.Write(buffer, 0, buffer.Length);
-                                response.OutputStream.Close();
                                 // Set the status code for the response
                                 context.Response.StatusCode = 404;
                                 context.Response.StatusDescription = responseString;
+                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                                response.OutputStream.Write(buffer, 0, buffer.Length);
+                                response.OutputStream.Close();
                                 socetLog(new HttpListenerLogModel { Description = "Incorrect request ", printerLog = HttpListenerLogTypeEnum.Log });
                             }
                         }
@@ -163,12 +163,12 @@ namespace NortaRen.Model
                             {
                                 socetLog(new HttpListenerLogModel { Description = "Error Receiving Data : " + ex.Message, printerLog = HttpListenerLogTypeEnum.Log });
                                 string responseString = "Error Request not defined";
-                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
-                                response.OutputStream.Write(buffer, 0, buffer.Length);
-                                response.OutputStream.Close();
                                 // Set the status code for the response
                                 context.Response.StatusCode = 404;
                                 context.Response.StatusDescription = responseString;
+                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                                response.OutputStream.Write(buffer, 0, buffer.Length);
+                                response.OutputStream.Close();
                                 socetLog(new HttpListenerLogModel { Description = "Bad Request ", printerLog = HttpListenerLogTypeEnum.Log });
                             }
                         }
