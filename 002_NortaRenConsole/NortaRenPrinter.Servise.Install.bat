@@ -1,4 +1,4 @@
 @echo off
 rem Registers the service exe that stands beside this script to start automatically, and starts it.
-sc create NortaRenPrinterServise binPath= "%~dp0NortaRenPrinterServise.exe" start= auto DisplayName= "NortaRen Printer Servise"
+sc create NortaRenPrinterServise binPath= "%~dp0NortaRenPrinterServise.exe" start= auto
 sc start NortaRenPrinterServise
