@@ -77,6 +77,8 @@ namespace NortaRen.Tests
             {
                 taken.Stop();
                 File.Delete(folder + ".lock");
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
             }
         }
     }
