@@ -98,10 +98,10 @@ namespace NortaRen
                 using (MemoryStream ms = new MemoryStream(bytes))
                 {
                     image = System.Drawing.Image.FromStream(ms);
+                    // The image is copied into a new Bitmap because the stream it was read from is
+                    // closed by the time the page is drawn.
+                    myBitmap = new System.Drawing.Bitmap(image);
                 }
-                // The image is copied into a new Bitmap because the stream it was read from is
-                // closed by the time the page is drawn.
-                myBitmap = new System.Drawing.Bitmap(image);
 
                 wight = 284;
                 // Height keeps the aspect ratio, computed in long to avoid int overflow: 568x1000
@@ -248,8 +248,8 @@ namespace NortaRen
 
             Width = 284;
             // Width is fixed at 284 pixels and height comes from measuring the text in 20 pixel
-            // bold Arial, so longer text gives a taller page.
-            Height = (int)objGraphics.MeasureString(sImageText, objFont).Height;
+            // bold Arial wrapped to that width, so longer text gives a taller page.
+            Height = (int)objGraphics.MeasureString(sImageText, objFont, Width).Height;
 
             objBmpImage = new System.Drawing.Bitmap(objBmpImage, new System.Drawing.Size(Width, Height));
             objGraphics = System.Drawing.Graphics.FromImage(objBmpImage);
@@ -259,7 +259,7 @@ namespace NortaRen
             // it prints black.
             objGraphics.DrawString(sImageText, objFont,
                                   new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(102, 102, 102)),
-                                  0f, 0f);
+                                  new System.Drawing.RectangleF(0f, 0f, Width, Height));
             objGraphics.Flush();
 
 

@@ -13,14 +13,14 @@ namespace NortaRen.Console
             // the deletion.
             try
             {
-                // Runs the script from the program's folder, which may differ from the working
-                // folder checked below; Process.Start does not wait, so the script can still be
-                // running during the later steps.
+                // Runs the script from the program's folder, the same folder checked below, and
+                // waits for it to end before the later steps delete it.
                 var proc = System.Diagnostics.Process.Start(AppDomain.CurrentDomain.BaseDirectory + "NortaRenPrinter.Servise.Install.bat");
+                proc.WaitForExit();
 
-                if (File.Exists(Directory.GetCurrentDirectory() + "\\NortaRenPrinter.Servise.Install.bat"))
+                if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "NortaRenPrinter.Servise.Install.bat"))
                 {
-                    var file = Directory.GetCurrentDirectory() + "\\NortaRenPrinter.Servise.Install.bat";
+                    var file = AppDomain.CurrentDomain.BaseDirectory + "NortaRenPrinter.Servise.Install.bat";
 
                     var acl = Directory.GetAccessControl(file);
                     var everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
@@ -30,7 +30,7 @@ namespace NortaRen.Console
 
                     Directory.SetAccessControl(file, acl);
 
-                    File.Delete(Directory.GetCurrentDirectory() + "\\NortaRenPrinter.Servise.Install.bat");
+                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "NortaRenPrinter.Servise.Install.bat");
                 }
             }
             catch (Exception)

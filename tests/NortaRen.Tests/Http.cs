@@ -1,7 +1,9 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace NortaRen.Tests
 {
@@ -40,7 +42,25 @@ namespace NortaRen.Tests
 
         public static string Lpstat(string arguments)
         {
-            var start = new ProcessStartInfo("lpstat", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            return Run("lpstat", arguments);
+        }
+
+        /// <summary>
+        /// The page height in points that the newest job on the queue was sent with, from its
+        /// PageSize attribute ("Custom.204x30").
+        /// </summary>
+        public static int NewestPageHeight(string queue)
+        {
+            int job = 0;
+            foreach (Match line in Regex.Matches(Lpstat("-W all -o " + queue), "^" + queue + @"-(\d+) ", RegexOptions.Multiline))
+                job = Math.Max(job, int.Parse(line.Groups[1].Value));
+            string attributes = Run("ipptool", "-tv ipp://localhost/jobs/" + job + " get-job-attributes.test");
+            return int.Parse(Regex.Match(attributes, @"PageSize \S+ = Custom\.\d+x(\d+)").Groups[1].Value);
+        }
+
+        private static string Run(string tool, string arguments)
+        {
+            var start = new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["LC_ALL"] = "C";
             using (var process = Process.Start(start))
             {

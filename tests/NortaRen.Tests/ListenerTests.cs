@@ -101,6 +101,16 @@ namespace NortaRen.Tests
             Assert.Equal(jobsBefore + 2, Jobs());
         }
 
+        [Fact]
+        public void TextLinesWiderThanTheReceiptWrapOntoMoreLines()
+        {
+            Print(new RequestModel { IdRequest = 43, CommandTypeEnum = CommandTypeEnum.PrintText, PrinterName = Receipt, PrinterData = "Receipt 43\nTotal 12.50" });
+            int twoLines = Http.NewestPageHeight(Receipt);
+            Print(new RequestModel { IdRequest = 44, CommandTypeEnum = CommandTypeEnum.PrintText, PrinterName = Receipt, PrinterData = "Receipt 44: two coffees, one large cake and a bottle of water, total 12.50" });
+
+            Assert.True(Http.NewestPageHeight(Receipt) > twoLines, "a line wider than 284 px was clipped to one line");
+        }
+
         [Theory]
         [InlineData(CommandTypeEnum.PrintText, "NortaRen-Receipt-Off", "text", ResultStatusTypeEnum.PrinterDeviceOff)]
         [InlineData(CommandTypeEnum.PrintText, "NoSuchQueue", "text", ResultStatusTypeEnum.PrintNotFound)]

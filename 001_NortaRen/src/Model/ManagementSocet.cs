@@ -157,9 +157,9 @@ namespace NortaRen.Model
                         }
                         catch (Exception ex)
                         {
-                            // A ThreadAbortException from StopService is recognised by its message
-                            // text and is not logged.
-                            if (ex.Message != $"Thread was being aborted.")
+                            // A ThreadAbortException from StopService is recognised by its type
+                            // and is not logged.
+                            if (!(ex is ThreadAbortException))
                             {
                                 socetLog(new HttpListenerLogModel { Description = "Error Receiving Data : " + ex.Message, printerLog = HttpListenerLogTypeEnum.Log });
                                 string responseString = "Error Request not defined";
@@ -177,7 +177,7 @@ namespace NortaRen.Model
             }
             catch (Exception ex)
             {
-                if (ex.Message != $"Thread was being aborted.")
+                if (!(ex is ThreadAbortException))
                 {
                     socetLog(new HttpListenerLogModel { Description = "Difficulty listening to the connection : " + ex.Message, printerLog = HttpListenerLogTypeEnum.Disconnect });
                 }
