@@ -103,23 +103,23 @@ namespace NortaRen
                     myBitmap = new System.Drawing.Bitmap(image);
                 }
 
-                wight = 284;
+                pageWidth = 284;
                 // Height keeps the aspect ratio, computed in long to avoid int overflow: 568x1000
                 // gives 1000*284/568 = 500.
-                hight = (int)((long)myBitmap.Height * wight / myBitmap.Width);
+                pageHeight = (int)((long)myBitmap.Height * pageWidth / myBitmap.Width);
                 myBitmap = make_bw(myBitmap);
 
                 var pd = new PrintDocument();
                 pd.PrinterSettings.PrinterName = printer.PrinterName;
-                // The page is drawn later by pd_PrintPage from the myBitmap, wight and hight
-                // fields, so these must be set before Print and one instance must not print two
-                // jobs at once.
+                // The page is drawn later by pd_PrintPage from the myBitmap, pageWidth and
+                // pageHeight fields, so these must be set before Print and one instance must not
+                // print two jobs at once.
                 pd.PrintPage += pd_PrintPage;
 
                 pd.PrintController = new System.Drawing.Printing.StandardPrintController();
                 // Paper size is in hundredths of an inch, so 284 is about 2.84 inches wide and the
                 // page is as long as the scaled image.
-                pd.DefaultPageSettings.PaperSize = new PaperSize("custom", wight, hight);
+                pd.DefaultPageSettings.PaperSize = new PaperSize("custom", pageWidth, pageHeight);
 
                 pd.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
                 pd.PrinterSettings.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
@@ -143,13 +143,13 @@ namespace NortaRen
             {
                 // Text is rendered to a 284 pixel wide bitmap and printed the same way as an
                 // image.
-                string TetsPrint = FotmatSting(text);
-                myBitmap = CreateBitmapImage(TetsPrint);
+                string textToPrint = FormatString(text);
+                myBitmap = CreateBitmapImage(textToPrint);
 
-                wight = 284;
+                pageWidth = 284;
                 // Integer division: the bitmap is exactly 284 wide, so the divisor is 1 and the
                 // height stays unchanged.
-                hight = myBitmap.Height / (myBitmap.Width / wight);
+                pageHeight = myBitmap.Height / (myBitmap.Width / pageWidth);
                 myBitmap = make_bw(myBitmap);
 
                 var pd = new PrintDocument();
@@ -158,7 +158,7 @@ namespace NortaRen
 
                 pd.PrintController = new System.Drawing.Printing.StandardPrintController();
 
-                pd.DefaultPageSettings.PaperSize = new PaperSize("custom", wight, hight);
+                pd.DefaultPageSettings.PaperSize = new PaperSize("custom", pageWidth, pageHeight);
 
                 pd.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
                 pd.PrinterSettings.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
@@ -177,13 +177,13 @@ namespace NortaRen
         private void pd_PrintPage(object sender, PrintPageEventArgs e)
         {
 
-            System.Drawing.Rectangle origin = new System.Drawing.Rectangle(0, 0, wight, hight);
+            System.Drawing.Rectangle origin = new System.Drawing.Rectangle(0, 0, pageWidth, pageHeight);
             e.Graphics.DrawImage(myBitmap, origin);
         }
 
         private System.Drawing.Bitmap myBitmap;
-        private int wight;
-        private int hight;
+        private int pageWidth;
+        private int pageHeight;
 
         /// <summary>
         /// Thresholds each pixel's average of R, G and B: below 200 becomes black, anything else
@@ -210,7 +210,7 @@ namespace NortaRen
         /// Inserts a newline after every 284th character, counted across existing newlines too.
         /// Empty input returns an empty string.
         /// </summary>
-        private string FotmatSting(string text)
+        private string FormatString(string text)
         {
             int count = 0;
             string Print = "";
