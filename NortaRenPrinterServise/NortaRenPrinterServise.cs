@@ -48,7 +48,7 @@ namespace NortaRenPrinterServise
         }
         void SocetLog(HttpListenerLogModel data)
         {
-            switch (data.printerLog)
+            switch (data.LogType)
             {
                 case NortaRen.Enum.HttpListenerLogTypeEnum.Connected:
                     Log.SaveLog($"Servise Connected : {data.Description}");

@@ -7,7 +7,7 @@ namespace NortaRen.Model
     /// </summary>
     public class HttpListenerLogModel
     {
-        public HttpListenerLogTypeEnum printerLog { get; set; }
+        public HttpListenerLogTypeEnum LogType { get; set; }
         public string Description { get; set; }
     }
 }

@@ -40,7 +40,7 @@ namespace NortaRen.Model
             // is aborted.
             listener.Stop();
             mainThread.Abort();
-            socetLog(new HttpListenerLogModel { Description = "Stop Service  ", printerLog = HttpListenerLogTypeEnum.Disconnect });
+            socetLog(new HttpListenerLogModel { Description = "Stop Service  ", LogType = HttpListenerLogTypeEnum.Disconnect });
         }
         public delegate void SocetLog(HttpListenerLogModel data);
 
@@ -55,7 +55,7 @@ namespace NortaRen.Model
             try
             {
                 listener.Start();
-                socetLog(new HttpListenerLogModel { Description = "Port " + port + " : Listening... ", printerLog = HttpListenerLogTypeEnum.Connected });
+                socetLog(new HttpListenerLogModel { Description = "Port " + port + " : Listening... ", LogType = HttpListenerLogTypeEnum.Connected });
 
                 while (true)
                 {
@@ -87,7 +87,7 @@ namespace NortaRen.Model
                         byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
                         response.OutputStream.Write(buffer, 0, buffer.Length);
                         response.OutputStream.Close();
-                        socetLog(new HttpListenerLogModel { Description = "Access Denied ", printerLog = HttpListenerLogTypeEnum.Log });
+                        socetLog(new HttpListenerLogModel { Description = "Access Denied ", LogType = HttpListenerLogTypeEnum.Log });
 
                     }
                     #endregion
@@ -110,13 +110,13 @@ namespace NortaRen.Model
                                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
                                 response.OutputStream.Write(buffer, 0, buffer.Length);
                                 response.OutputStream.Close();
-                                socetLog(new HttpListenerLogModel { Description = "Request a printer list and Send printer list ", printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "Request a printer list and Send printer list ", LogType = HttpListenerLogTypeEnum.Log });
                             }
 
                             // Print Document
                             else if (request.Url.ToString() == urlListener + RequestTypeEnum.PrintDocument.ToString())
                             {
-                                socetLog(new HttpListenerLogModel { Description = "1 : ", printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "1 : ", LogType = HttpListenerLogTypeEnum.Log });
                                 string text = "";
                                 using (var body = new StreamReader(request.InputStream, request.ContentEncoding))
                                 {
@@ -124,9 +124,9 @@ namespace NortaRen.Model
                                 }
                                 // The whole request body is written to the log, which can include
                                 // base64 image data.
-                                socetLog(new HttpListenerLogModel { Description = "text  " + text, printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "text  " + text, LogType = HttpListenerLogTypeEnum.Log });
 
-                                socetLog(new HttpListenerLogModel { Description = "text  Length : " + text.Length.ToString(), printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "text  Length : " + text.Length.ToString(), LogType = HttpListenerLogTypeEnum.Log });
                                 RequestModel requestModel = null;
                                 requestModel = JsonConvert.DeserializeObject<RequestModel>(text);
                                 RequestPrintDocument requestPrintDocument = new RequestPrintDocument();
@@ -138,7 +138,7 @@ namespace NortaRen.Model
                                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
                                 response.OutputStream.Write(buffer, 0, buffer.Length);
                                 response.OutputStream.Close();
-                                socetLog(new HttpListenerLogModel { Description = "Print request And file printing ", printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "Print request And file printing ", LogType = HttpListenerLogTypeEnum.Log });
                             }
 
 
@@ -152,7 +152,7 @@ namespace NortaRen.Model
                                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
                                 response.OutputStream.Write(buffer, 0, buffer.Length);
                                 response.OutputStream.Close();
-                                socetLog(new HttpListenerLogModel { Description = "Incorrect request ", printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "Incorrect request ", LogType = HttpListenerLogTypeEnum.Log });
                             }
                         }
                         catch (Exception ex)
@@ -161,7 +161,7 @@ namespace NortaRen.Model
                             // and is not logged.
                             if (!(ex is ThreadAbortException))
                             {
-                                socetLog(new HttpListenerLogModel { Description = "Error Receiving Data : " + ex.Message, printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "Error Receiving Data : " + ex.Message, LogType = HttpListenerLogTypeEnum.Log });
                                 string responseString = "Error Request not defined";
                                 // Set the status code for the response
                                 context.Response.StatusCode = 404;
@@ -169,7 +169,7 @@ namespace NortaRen.Model
                                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
                                 response.OutputStream.Write(buffer, 0, buffer.Length);
                                 response.OutputStream.Close();
-                                socetLog(new HttpListenerLogModel { Description = "Bad Request ", printerLog = HttpListenerLogTypeEnum.Log });
+                                socetLog(new HttpListenerLogModel { Description = "Bad Request ", LogType = HttpListenerLogTypeEnum.Log });
                             }
                         }
                     }
@@ -179,7 +179,7 @@ namespace NortaRen.Model
             {
                 if (!(ex is ThreadAbortException))
                 {
-                    socetLog(new HttpListenerLogModel { Description = "Difficulty listening to the connection : " + ex.Message, printerLog = HttpListenerLogTypeEnum.Disconnect });
+                    socetLog(new HttpListenerLogModel { Description = "Difficulty listening to the connection : " + ex.Message, LogType = HttpListenerLogTypeEnum.Disconnect });
                 }
             }
         }

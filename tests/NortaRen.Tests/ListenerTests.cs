@@ -28,7 +28,7 @@ namespace NortaRen.Tests
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             var listening = new ManualResetEventSlim();
-            socet = new ManagementSocet("127.0.0.1", Port, log => { if (log.printerLog == HttpListenerLogTypeEnum.Connected) listening.Set(); });
+            socet = new ManagementSocet("127.0.0.1", Port, log => { if (log.LogType == HttpListenerLogTypeEnum.Connected) listening.Set(); });
             socet.RunService();
             if (!listening.Wait(10000))
                 throw new TimeoutException("the listener did not start on port " + Port);
