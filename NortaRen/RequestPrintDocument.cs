@@ -94,13 +94,11 @@ namespace NortaRen
             try
             {
                 byte[] bytes = Convert.FromBase64String(imgBase64);
-                System.Drawing.Image image = null;
                 using (MemoryStream ms = new MemoryStream(bytes))
                 {
-                    image = System.Drawing.Image.FromStream(ms);
                     // The image is copied into a new Bitmap because the stream it was read from is
                     // closed by the time the page is drawn.
-                    myBitmap = new System.Drawing.Bitmap(image);
+                    myBitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
                 }
 
                 pageWidth = 284;

@@ -64,7 +64,7 @@ namespace NortaRen
 
                     }
                     // Name matching ignores case; an empty name matches everything.
-                    if (printerName == "" || printer["Name"].ToString().ToLower() == printerName.ToString().ToLower())
+                    if (printerName == "" || printer["Name"].ToString().ToLower() == printerName.ToLower())
                     {
                         printers.Add(new PrinterModel
                         {

@@ -30,7 +30,7 @@ namespace NortaRen.Console
 
                     Directory.SetAccessControl(file, acl);
 
-                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "NortaRenPrinter.Servise.Install.bat");
+                    File.Delete(file);
                 }
             }
             catch (Exception)

@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
-using static NortaRen.Model.ManagementSocet;
 
 namespace NortaRen.Model
 {
@@ -127,8 +126,7 @@ namespace NortaRen.Model
                                 socetLog(new HttpListenerLogModel { Description = "text  " + text, LogType = HttpListenerLogTypeEnum.Log });
 
                                 socetLog(new HttpListenerLogModel { Description = "text  Length : " + text.Length.ToString(), LogType = HttpListenerLogTypeEnum.Log });
-                                RequestModel requestModel = null;
-                                requestModel = JsonConvert.DeserializeObject<RequestModel>(text);
+                                RequestModel requestModel = JsonConvert.DeserializeObject<RequestModel>(text);
                                 RequestPrintDocument requestPrintDocument = new RequestPrintDocument();
                                 var result = requestPrintDocument.RequestPrint(requestModel);
                                 string responseString = JsonConvert.SerializeObject(result);
