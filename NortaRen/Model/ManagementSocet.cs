@@ -68,7 +68,7 @@ namespace NortaRen.Model
                     response.Headers.Add("Access-Control-Allow-Methods", "POST");
 
 
-                    #region test
+                    #region approved origins
                     // A request with a missing or blank Origin, or an Origin outside the listed
                     // sites, gets 403 and is not processed.
                     if (request.Headers.Get("Origin") == null || request.Headers.Get("Origin").Trim() == ""
